@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>
+/// Value kinds: a number, a boolean or null.
+/// </summary>
+public enum EType {Number, Boolean, Null }
