@@ -1,0 +1,177 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Plays Unity's part: builds the scenes of Scenes.cs, runs the frames, reads one command a line
+/// from standard input and prints the scene's name and its visible texts after each.
+/// </summary>
+public static class Program
+{
+    static float settle = 1f;
+
+    public static int Main(string[] args)
+    {
+        Console.OutputEncoding = Encoding.UTF8;
+        string scene = "start_menu";
+        string saves = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "21days");
+        bool testing = false;
+        for (int i = 0; i < args.Length; i++)
+        {
+            string a = args[i];
+            if (a == "--saves" && i + 1 < args.Length) saves = args[++i];
+            else if (a == "--settle" && i + 1 < args.Length) settle = float.Parse(args[++i], CultureInfo.InvariantCulture);
+            else if (a == "--scene" && i + 1 < args.Length) { Scenes.testScene = args[++i]; testing = true; }
+            else if (a == "--map" && i + 1 < args.Length) { Scenes.testMap = args[++i]; testing = true; }
+            else if (a == "--door" && i + 1 < args.Length) { Scenes.testDoor = args[++i]; testing = true; }
+            else if (a.Contains('='))
+            {
+                Scenes.testStatusNames.Add(a.Substring(0, a.IndexOf('=')));
+                Scenes.testStatusValues.Add(a.Substring(a.IndexOf('=') + 1));
+                testing = true;
+            }
+            else if (a == "--help" || a == "-h")
+            {
+                Console.WriteLine("usage: Example [SCENE] [NAME=VALUE ...] [--scene S | --map M --door D] [--saves DIR] [--settle SECONDS]");
+                Console.WriteLine("commands, one a line: up down left right space enter esc m | hold KEY SECONDS | wait SECONDS");
+                return 0;
+            }
+            else scene = a;
+        }
+
+        Scenes.Register();
+        Host.PersistentDataPath = saves;
+        Host.Reset(Environment.TickCount);
+        Host.Start(testing ? "testing" : scene);
+        Host.RunSeconds(2.5f);
+        Print();
+
+        string line;
+        while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            string[] words = line.Trim().ToLowerInvariant().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0) continue;
+            Console.WriteLine("> " + line.Trim());
+            if (!Run(words)) { Console.WriteLine("? unknown command: " + line.Trim()); continue; }
+            Print();
+        }
+        if (Host.QuitRequested) Console.WriteLine("(the game quit)");
+        return 0;
+    }
+
+    static KeyCode? Key(string word)
+    {
+        switch (word)
+        {
+            case "up": return KeyCode.UpArrow;
+            case "down": return KeyCode.DownArrow;
+            case "left": return KeyCode.LeftArrow;
+            case "right": return KeyCode.RightArrow;
+            case "space": return KeyCode.Space;
+            case "enter": return KeyCode.Return;
+            case "esc": return KeyCode.Escape;
+            case "m": return KeyCode.M;
+        }
+        return null;
+    }
+
+    static bool Run(string[] words)
+    {
+        float seconds;
+        if (words[0] == "wait" && words.Length == 2 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+        {
+            Host.RunSeconds(seconds);
+            return true;
+        }
+        if (words[0] == "hold" && words.Length == 3 && Key(words[1]) != null && float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+        {
+            Host.Hold(Key(words[1]).Value);
+            Host.RunSeconds(seconds);
+            Host.Release(Key(words[1]).Value);
+            Settle();
+            return true;
+        }
+        if (words.Length == 1 && Key(words[0]) != null)
+        {
+            Host.Press(Key(words[0]).Value);
+            Host.Frame();
+            Settle();
+            return true;
+        }
+        return false;
+    }
+
+    /// <summary>Runs a second, then on while a transition or a dialogue animation lasts (ten at most).</summary>
+    static void Settle()
+    {
+        Host.RunSeconds(settle);
+        for (float t = 0; t < 10 && Busy(); t += Host.FrameStep) Host.Frame();
+    }
+
+    static GameManager Manager()
+    {
+        var controller = GameObject.FindGameObjectWithTag("GameController");
+        return controller == null ? null : controller.GetComponent<GameManager>();
+    }
+
+    static bool Busy()
+    {
+        var manager = Manager();
+        if (manager == null || Host.QuitRequested) return false;
+        var dialogue = manager.GetComponent<DialogueManager>();
+        return manager.state == GameManager.State.IsInTransition || (dialogue != null && dialogue.isInAnimation);
+    }
+
+    static string Tone(Color c)
+    {
+        if (c.r > 0.9f && c.g < 0.3f && c.b < 0.3f) return " (red)";
+        if (c.r > 0.9f && c.g > 0.8f && c.b < 0.3f) return " (yellow)";
+        if (Math.Abs(c.r - c.g) > 0.05f || Math.Abs(c.g - c.b) > 0.05f) return "";
+        if (c.r >= 0.95f) return "";
+        if (c.r >= 0.7f) return " (light)";
+        if (c.r >= 0.4f) return " (gray)";
+        return " (dim)";
+    }
+
+    static bool Visible(Graphic g) { return g.isActiveAndEnabled && g.color.a * g.canvasRenderer.GetAlpha() > 0.05f; }
+
+    public static void Print()
+    {
+        var manager = Manager();
+        Console.WriteLine("=== " + Host.SceneName + (manager != null ? " [" + manager.state + "]" : "") + " ===");
+        foreach (var image in Host.Objects().Where(o => o.name == "Black" || o.name == "MailBackground").Select(o => o.GetComponent<Graphic>()))
+            if (image != null && image.isActiveAndEnabled && image.canvasRenderer.GetAlpha() > 0.95f && image.color.a > 0.95f)
+                Console.WriteLine("(black screen)");
+        foreach (var npc in Host.Objects().Select(o => o.GetComponent<Npc>()).Where(n => n != null && n.gameObject.activeInHierarchy))
+        {
+            var marks = "";
+            if (npc.newMark != null && npc.newMark.activeInHierarchy) marks += " [new]";
+            if (npc.talkingBalloon != null && npc.talkingBalloon.activeInHierarchy) marks += " [talking]";
+            string facing = npc is Player ? (npc.dir < 0 ? ", facing left" : ", facing right") : "";
+            Console.WriteLine("  " + npc.name + " at x=" + npc.transform.position.x.ToString("0.0", CultureInfo.InvariantCulture) + facing + marks);
+        }
+        foreach (var go in Host.Objects())
+        {
+            var image = go.GetComponent<Image>();
+            if (image != null && image.sprite != null && Visible(image))
+                Console.WriteLine("  [picture: " + image.sprite.name + "]");
+            var list = go.GetComponent<ListLayout>();
+            var fit = go.GetComponent<FitText>();
+            var rect = (RectTransform)go.transform;
+            if ((list != null || (fit != null && go.activeInHierarchy && Visible(go.GetComponent<Text>()))) && rect.anchoredPosition.y > -9.99f)
+                Console.WriteLine("  (" + go.name + " scrolled by " + (rect.anchoredPosition.y + 10).ToString("0", CultureInfo.InvariantCulture) + ")");
+        }
+        // Texts of one parent share a line, as the rows of a list or a panel.
+        foreach (var group in Host.VisibleTexts().GroupBy(t => t.transform.parent == null ? t.gameObject : t.transform.parent.gameObject))
+        {
+            var parts = group.Select(t => t.text.Replace("\n", " / ") + Tone(t.color));
+            string name = group.Key == group.First().gameObject ? group.Key.name : group.Key.name;
+            Console.WriteLine("  " + name + ": " + string.Join(" | ", parts));
+        }
+        Console.Out.Flush();
+    }
+}
