@@ -105,11 +105,14 @@ public static class Program
         return false;
     }
 
-    /// <summary>Runs a second, then on while a transition or a dialogue animation lasts (ten at most).</summary>
+    /// <summary>
+    /// Runs a second, then on while a transition, a fade or a dialogue animation lasts, or a scene
+    /// has just loaded (ten seconds at most).
+    /// </summary>
     static void Settle()
     {
         Host.RunSeconds(settle);
-        for (float t = 0; t < 10 && Busy(); t += Host.FrameStep) Host.Frame();
+        for (float t = 0; t < 10 && (Busy() || Time.unscaledTime - Host.SceneLoadedAt < 0.5f); t += Host.FrameStep) Host.Frame();
     }
 
     static GameManager Manager()
@@ -120,6 +123,9 @@ public static class Program
 
     static bool Busy()
     {
+        // A black cover (the overlay, the start menu's) is up only while a transition runs.
+        foreach (var black in Host.Objects().Where(o => o.name == "Black" && o.activeInHierarchy).Select(o => o.GetComponent<Graphic>()))
+            if (black.color.a * black.canvasRenderer.GetAlpha() > 0.01f) return true;
         var manager = Manager();
         if (manager == null || Host.QuitRequested) return false;
         var dialogue = manager.GetComponent<DialogueManager>();
@@ -154,6 +160,12 @@ public static class Program
             string facing = npc is Player ? (npc.dir < 0 ? ", facing left" : ", facing right") : "";
             Console.WriteLine("  " + npc.name + " at x=" + npc.transform.position.x.ToString("0.0", CultureInfo.InvariantCulture) + facing + marks);
         }
+        foreach (var go in Host.Objects().Where(o => o.transform.parent == null && o.GetComponent<Npc>() == null))
+        {
+            var sprite = go.GetComponent<SpriteRenderer>();
+            if (sprite != null && sprite.enabled && go.activeInHierarchy && sprite.color.a > 0.05f)
+                Console.WriteLine("  " + go.name + " at x=" + go.transform.position.x.ToString("0.0", CultureInfo.InvariantCulture));
+        }
         foreach (var go in Host.Objects())
         {
             var image = go.GetComponent<Image>();
@@ -162,15 +174,18 @@ public static class Program
             var list = go.GetComponent<ListLayout>();
             var fit = go.GetComponent<FitText>();
             var rect = (RectTransform)go.transform;
-            if ((list != null || (fit != null && go.activeInHierarchy && Visible(go.GetComponent<Text>()))) && rect.anchoredPosition.y > -9.99f)
-                Console.WriteLine("  (" + go.name + " scrolled by " + (rect.anchoredPosition.y + 10).ToString("0", CultureInfo.InvariantCulture) + ")");
+            if ((list != null || (fit != null && go.activeInHierarchy && Visible(go.GetComponent<Text>()))) && true)
+                Console.WriteLine("  (" + go.name + " scrolled to y=" + rect.anchoredPosition.y.ToString("0", CultureInfo.InvariantCulture) + ")");
         }
         // Texts of one parent share a line, as the rows of a list or a panel.
-        foreach (var group in Host.VisibleTexts().GroupBy(t => t.transform.parent == null ? t.gameObject : t.transform.parent.gameObject))
+        foreach (var group in Host.VisibleTexts().Where(t => t.color.a * t.canvasRenderer.GetAlpha() > 0.35f).GroupBy(t => t.transform.parent == null ? t.gameObject : t.transform.parent.gameObject))
         {
-            var parts = group.Select(t => t.text.Replace("\n", " / ") + Tone(t.color));
-            string name = group.Key == group.First().gameObject ? group.Key.name : group.Key.name;
-            Console.WriteLine("  " + name + ": " + string.Join(" | ", parts));
+            var parts = group.OrderByDescending(t => t.rectTransform.anchoredPosition.y).Select(t => t.text.Replace("\n", " / ") + Tone(t.color));
+            var marks = group.Key.GetComponentsInChildren<SpriteRenderer>()
+                .Where(r => r.enabled && r.gameObject.activeInHierarchy && r.sprite != null && (r.sprite.name == "new" || r.sprite.name == "selected"))
+                .Select(r => " [" + r.sprite.name + "]")
+                .Concat(group.Key.GetComponentsInChildren<Image>().Where(i => i.name == "Highlight" && Visible(i)).Select(i => " [selected]"));
+            Console.WriteLine("  " + group.Key.name + ": " + string.Join(" | ", parts) + string.Concat(marks));
         }
         Console.Out.Flush();
     }

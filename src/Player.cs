@@ -14,8 +14,10 @@ public class Player : Npc
 
     protected override void Start()
     {
-        // The managers and the main UI exist wherever the player can walk.
+        // The managers, the main UI and the language preference exist wherever the player can
+        // walk, even when a debug load skips the start menu.
         Singleton<GameManager>.instantiateSingleton();
+        LocalizationHelper helper = LocalizationHelper.instance;
         base.Start();
     }
 

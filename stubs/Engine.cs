@@ -28,6 +28,7 @@ namespace UnityEngine
         internal static readonly HashSet<(Collider2D, Collider2D)> contacts = new HashSet<(Collider2D, Collider2D)>();
         internal static string pendingScene;
         internal static string sceneName = "";
+        internal static float loadedAt;
         internal static bool quit;
         // While building a scene or a prefab asset, components get no messages yet.
         internal static int building, buildingAsset;
@@ -301,6 +302,7 @@ namespace UnityEngine
                 if (go.transform.parent == null && !go.keep) DestroyNow(go);
             contacts.RemoveWhere(p => p.Item1.destroyed || p.Item2.destroyed);
             sceneName = name;
+            loadedAt = Time.unscaledTime;
             building++;
             built = new List<GameObject>();
             try { build(); }
@@ -422,6 +424,8 @@ namespace UnityEngine
         public static string PersistentDataPath { get { return Application.persistentDataPath; } set { Application.persistentDataPath = value; } }
 
         public static string SceneName { get { return Engine.sceneName; } }
+        /// <summary>Unscaled game time of the last scene load.</summary>
+        public static float SceneLoadedAt { get { return Engine.loadedAt; } }
         public static bool QuitRequested { get { return Engine.quit; } }
         public static IReadOnlyList<string> Errors { get { return Engine.errors; } }
         public static IReadOnlyList<string> Logs { get { return Engine.logs; } }

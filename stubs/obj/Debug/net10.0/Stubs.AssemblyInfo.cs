@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("UnityEngine")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+61fc26a521497eb0a45c726cdf542320f170c92e")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+44c9097dc5b119abb76fd9ac53a4beebdfb8ff80")]
 [assembly: System.Reflection.AssemblyProductAttribute("UnityEngine")]
 [assembly: System.Reflection.AssemblyTitleAttribute("UnityEngine")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
