@@ -17,9 +17,41 @@ public static class Program
     public static int Main(string[] args)
     {
         Console.OutputEncoding = Encoding.UTF8;
+        if (args.Contains("--help") || args.Contains("-h"))
+        {
+            Console.WriteLine("usage: Example [SCENE] [NAME=VALUE ...] [--scene S | --map M --door D] [--saves DIR] [--settle SECONDS]");
+            Console.WriteLine("commands, one a line: up down left right space enter esc m | hold KEY SECONDS | wait SECONDS");
+            return 0;
+        }
+        Boot(args, Environment.TickCount);
+        Console.Write(Screen());
+
+        string line;
+        while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            if (line.Trim().Length == 0) continue;
+            Console.WriteLine("> " + line.Trim());
+            if (!Command(line)) { Console.WriteLine("? unknown command: " + line.Trim()); continue; }
+            Console.Write(Screen());
+        }
+        if (Host.QuitRequested) Console.WriteLine("(the game quit)");
+        return 0;
+    }
+
+    /// <summary>
+    /// Registers the scenes, then starts at start_menu, at the scene named in args, or, with
+    /// NAME=VALUE statuses or --scene/--map/--door, at the testing scene that opens it.
+    /// </summary>
+    public static void Boot(string[] args, int seed)
+    {
         string scene = "start_menu";
         string saves = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "21days");
         bool testing = false;
+        Scenes.testStatusNames.Clear();
+        Scenes.testStatusValues.Clear();
+        Scenes.testScene = "";
+        Scenes.testMap = "dorm_room";
+        Scenes.testDoor = "bed";
         for (int i = 0; i < args.Length; i++)
         {
             string a = args[i];
@@ -34,33 +66,14 @@ public static class Program
                 Scenes.testStatusValues.Add(a.Substring(a.IndexOf('=') + 1));
                 testing = true;
             }
-            else if (a == "--help" || a == "-h")
-            {
-                Console.WriteLine("usage: Example [SCENE] [NAME=VALUE ...] [--scene S | --map M --door D] [--saves DIR] [--settle SECONDS]");
-                Console.WriteLine("commands, one a line: up down left right space enter esc m | hold KEY SECONDS | wait SECONDS");
-                return 0;
-            }
             else scene = a;
         }
 
         Scenes.Register();
         Host.PersistentDataPath = saves;
-        Host.Reset(Environment.TickCount);
+        Host.Reset(seed);
         Host.Start(testing ? "testing" : scene);
         Host.RunSeconds(2.5f);
-        Print();
-
-        string line;
-        while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
-        {
-            string[] words = line.Trim().ToLowerInvariant().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0) continue;
-            Console.WriteLine("> " + line.Trim());
-            if (!Run(words)) { Console.WriteLine("? unknown command: " + line.Trim()); continue; }
-            Print();
-        }
-        if (Host.QuitRequested) Console.WriteLine("(the game quit)");
-        return 0;
     }
 
     static KeyCode? Key(string word)
@@ -79,8 +92,11 @@ public static class Program
         return null;
     }
 
-    static bool Run(string[] words)
+    /// <summary>One command line: a key, "hold KEY SECONDS" or "wait SECONDS"; false if unknown.</summary>
+    public static bool Command(string line)
     {
+        string[] words = line.Trim().ToLowerInvariant().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0) return false;
         float seconds;
         if (words[0] == "wait" && words.Length == 2 && float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
         {
@@ -106,8 +122,8 @@ public static class Program
     }
 
     /// <summary>
-    /// Runs a second, then on while a transition, a fade or a dialogue animation lasts, or a scene
-    /// has just loaded (ten seconds at most).
+    /// Runs a second, then on while a fade or a dialogue animation lasts, or a scene has just
+    /// loaded (ten seconds at most).
     /// </summary>
     static void Settle()
     {
@@ -129,7 +145,7 @@ public static class Program
         var manager = Manager();
         if (manager == null || Host.QuitRequested) return false;
         var dialogue = manager.GetComponent<DialogueManager>();
-        return manager.state == GameManager.State.IsInTransition || (dialogue != null && dialogue.isInAnimation);
+        return dialogue != null && dialogue.isInAnimation;
     }
 
     static string Tone(Color c)
@@ -138,6 +154,7 @@ public static class Program
         if (c.r > 0.9f && c.g > 0.8f && c.b < 0.3f) return " (yellow)";
         if (Math.Abs(c.r - c.g) > 0.05f || Math.Abs(c.g - c.b) > 0.05f) return "";
         if (c.r >= 0.95f) return "";
+        if (c.r < 0.05f) return " (black)";
         if (c.r >= 0.7f) return " (light)";
         if (c.r >= 0.4f) return " (gray)";
         return " (dim)";
@@ -145,37 +162,39 @@ public static class Program
 
     static bool Visible(Graphic g) { return g.isActiveAndEnabled && g.color.a * g.canvasRenderer.GetAlpha() > 0.05f; }
 
-    public static void Print()
+    /// <summary>The scene's name and state, the people, pictures and visible texts.</summary>
+    public static string Screen()
     {
+        var output = new StringWriter();
         var manager = Manager();
-        Console.WriteLine("=== " + Host.SceneName + (manager != null ? " [" + manager.state + "]" : "") + " ===");
+        output.WriteLine("=== " + Host.SceneName + (manager != null ? " [" + manager.state + "]" : "") + " ===");
         foreach (var image in Host.Objects().Where(o => o.name == "Black" || o.name == "MailBackground").Select(o => o.GetComponent<Graphic>()))
             if (image != null && image.isActiveAndEnabled && image.canvasRenderer.GetAlpha() > 0.95f && image.color.a > 0.95f)
-                Console.WriteLine("(black screen)");
+                output.WriteLine("(black screen)");
         foreach (var npc in Host.Objects().Select(o => o.GetComponent<Npc>()).Where(n => n != null && n.gameObject.activeInHierarchy))
         {
             var marks = "";
             if (npc.newMark != null && npc.newMark.activeInHierarchy) marks += " [new]";
             if (npc.talkingBalloon != null && npc.talkingBalloon.activeInHierarchy) marks += " [talking]";
             string facing = npc is Player ? (npc.dir < 0 ? ", facing left" : ", facing right") : "";
-            Console.WriteLine("  " + npc.name + " at x=" + npc.transform.position.x.ToString("0.0", CultureInfo.InvariantCulture) + facing + marks);
+            output.WriteLine("  " + npc.name + " at x=" + npc.transform.position.x.ToString("0.0", CultureInfo.InvariantCulture) + facing + marks);
         }
         foreach (var go in Host.Objects().Where(o => o.transform.parent == null && o.GetComponent<Npc>() == null))
         {
             var sprite = go.GetComponent<SpriteRenderer>();
             if (sprite != null && sprite.enabled && go.activeInHierarchy && sprite.color.a > 0.05f)
-                Console.WriteLine("  " + go.name + " at x=" + go.transform.position.x.ToString("0.0", CultureInfo.InvariantCulture));
+                output.WriteLine("  " + go.name + " at x=" + go.transform.position.x.ToString("0.0", CultureInfo.InvariantCulture));
         }
         foreach (var go in Host.Objects())
         {
             var image = go.GetComponent<Image>();
             if (image != null && image.sprite != null && Visible(image))
-                Console.WriteLine("  [picture: " + image.sprite.name + "]");
+                output.WriteLine("  [picture: " + image.sprite.name + "]");
             var list = go.GetComponent<ListLayout>();
             var fit = go.GetComponent<FitText>();
             var rect = (RectTransform)go.transform;
             if ((list != null || (fit != null && go.activeInHierarchy && Visible(go.GetComponent<Text>()))) && true)
-                Console.WriteLine("  (" + go.name + " scrolled to y=" + rect.anchoredPosition.y.ToString("0", CultureInfo.InvariantCulture) + ")");
+                output.WriteLine("  (" + go.name + " scrolled to y=" + rect.anchoredPosition.y.ToString("0", CultureInfo.InvariantCulture) + ")");
         }
         // Texts of one parent share a line, as the rows of a list or a panel.
         foreach (var group in Host.VisibleTexts().Where(t => t.color.a * t.canvasRenderer.GetAlpha() > 0.35f).GroupBy(t => t.transform.parent == null ? t.gameObject : t.transform.parent.gameObject))
@@ -185,8 +204,8 @@ public static class Program
                 .Where(r => r.enabled && r.gameObject.activeInHierarchy && r.sprite != null && (r.sprite.name == "new" || r.sprite.name == "selected"))
                 .Select(r => " [" + r.sprite.name + "]")
                 .Concat(group.Key.GetComponentsInChildren<Image>().Where(i => i.name == "Highlight" && Visible(i)).Select(i => " [selected]"));
-            Console.WriteLine("  " + group.Key.name + ": " + string.Join(" | ", parts) + string.Concat(marks));
+            output.WriteLine("  " + group.Key.name + ": " + string.Join(" | ", parts) + string.Concat(marks));
         }
-        Console.Out.Flush();
+        return output.ToString();
     }
 }

@@ -362,7 +362,7 @@ public static class Scenes
         var scene = Obj("Receipt").AddComponent<ReceiptScene>();
         scene.gameObject.tag = "ReceiptScene";
         var viewport = Obj("Viewport", scene.transform);
-        ((RectTransform)viewport.transform).sizeDelta = new Vector2(400, 200);
+        ((RectTransform)viewport.transform).sizeDelta = new Vector2(400, 100);
         var list = Obj("List", viewport.transform);
         list.AddComponent<ListLayout>();
         scene.listObject = list;

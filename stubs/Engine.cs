@@ -433,7 +433,11 @@ namespace UnityEngine
         /// <summary>Destroys every object and forgets all running state; registrations stay.</summary>
         public static void Reset(int seed = 1)
         {
-            foreach (var go in Engine.objects.ToList()) go.destroyed = true;
+            foreach (var go in Engine.objects.ToList())
+            {
+                go.destroyed = true;
+                foreach (var c in go.components) c.destroyed = true;
+            }
             Engine.objects.Clear();
             Engine.coroutines.Clear();
             Engine.invokes.Clear();
@@ -448,6 +452,7 @@ namespace UnityEngine
             Engine.assets.Clear();
             Engine.pendingScene = null;
             Engine.sceneName = "";
+            Engine.loadedAt = 0;
             Engine.quit = false;
             Time.timeScale = 1f;
             Time.time = 0;
