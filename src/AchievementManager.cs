@@ -13,9 +13,6 @@ public class AchievementManager : Singleton<AchievementManager> {
 	public bool achVisitTent;
 	public bool achEatHalalFood;
 
-	string SavePath(string day) {
-		return Application.persistentDataPath + "/Saves/" + day + "_achievement.xml";
-	}
 
 	public override void SaveData(string day) {
 		XmlDocument xmlDoc = new XmlDocument();
@@ -26,13 +23,13 @@ public class AchievementManager : Singleton<AchievementManager> {
 		body.SetAttribute("visitTent", achVisitTent.ToString());
 		body.SetAttribute("eatHalalFood", achEatHalalFood.ToString());
 		xmlDoc.AppendChild(body);
-		xmlDoc.Save(SavePath(day));
+		xmlDoc.Save(SaveFile(day, "achievement"));
 	}
 
 	public override void LoadData(string day) {
 		XmlDocument xmlDoc = new XmlDocument();
 		xmlDoc.XmlResolver = null;
-		xmlDoc.Load(SavePath(day));
+		xmlDoc.Load(SaveFile(day, "achievement"));
 		XmlNode body = xmlDoc.SelectSingleNode("Achievements");
 		achVisitBackAlley = bool.Parse(body.Attributes["visitBackAlley"].Value);
 		achVisitGas = bool.Parse(body.Attributes["visitGas"].Value);
@@ -42,6 +39,6 @@ public class AchievementManager : Singleton<AchievementManager> {
 	}
 
 	public override void DeleteData(string day) {
-		File.Delete(SavePath(day));
+		File.Delete(SaveFile(day, "achievement"));
 	}
 }

@@ -93,9 +93,6 @@ public class MapManager : Singleton<MapManager> {
 		return map;
 	}
 
-	string SavePath(string day) {
-		return Application.persistentDataPath + "/Saves/" + day + "_map.xml";
-	}
 
 	public override void SaveData(string day) {
 		XmlDocument xmlDoc = new XmlDocument();
@@ -113,13 +110,13 @@ public class MapManager : Singleton<MapManager> {
 			element.InnerText = pair.Value ? "true" : "false";
 			body.AppendChild(element);
 		}
-		xmlDoc.Save(SavePath(day));
+		xmlDoc.Save(SaveFile(day, "map"));
 	}
 
 	public override void LoadData(string day) {
 		XmlDocument xmlDoc = new XmlDocument();
 		xmlDoc.XmlResolver = null;
-		xmlDoc.Load(SavePath(day));
+		xmlDoc.Load(SaveFile(day, "map"));
 		XmlNode body = xmlDoc.SelectSingleNode("Map");
 		curMap = int.Parse(body.Attributes["curMap"].Value);
 		XmlNodeList visits = body.SelectNodes("CanVisit");
@@ -133,6 +130,6 @@ public class MapManager : Singleton<MapManager> {
 	}
 
 	public override void DeleteData(string day) {
-		File.Delete(SavePath(day));
+		File.Delete(SaveFile(day, "map"));
 	}
 }

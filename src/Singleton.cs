@@ -31,6 +31,13 @@ public class Singleton<T> : MonoBehaviour, Manager where T : MonoBehaviour {
 		T created = instance;
 	}
 
+	/// <summary>
+	/// The file in Saves, beside DialogueManager's, where a manager keeps its part of a day.
+	/// </summary>
+	protected static string SaveFile(string day, string part) {
+		return Application.persistentDataPath + "/Saves/" + day + "_" + part + ".xml";
+	}
+
 	public virtual void SaveData(string day) {
 	}
 

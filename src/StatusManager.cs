@@ -95,9 +95,6 @@ public class StatusManager : Singleton<StatusManager> {
 		}
 	}
 
-	string SavePath(string day) {
-		return Application.persistentDataPath + "/Saves/" + day + "_status.xml";
-	}
 
 	public override void SaveData(string day) {
 		XmlDocument xmlDoc = new XmlDocument();
@@ -110,14 +107,14 @@ public class StatusManager : Singleton<StatusManager> {
 			element.InnerText = isBool ? (pair.Value.boolValue ? "true" : "false") : pair.Value.intValue.ToString();
 			body.AppendChild(element);
 		}
-		xmlDoc.Save(SavePath(day));
+		xmlDoc.Save(SaveFile(day, "status"));
 	}
 
 	public override void LoadData(string day) {
-		ReadStatuses(File.ReadAllText(SavePath(day)));
+		ReadStatuses(File.ReadAllText(SaveFile(day, "status")));
 	}
 
 	public override void DeleteData(string day) {
-		File.Delete(SavePath(day));
+		File.Delete(SaveFile(day, "status"));
 	}
 }
