@@ -13,6 +13,7 @@ using UnityEngine.UI;
 public static class Program
 {
     static float settle = 1f;
+    static int logsShown;
 
     public static int Main(string[] args)
     {
@@ -72,6 +73,7 @@ public static class Program
         Scenes.Register();
         Host.PersistentDataPath = saves;
         Host.Reset(seed);
+        logsShown = 0;
         Host.Start(testing ? "testing" : scene);
         Host.RunSeconds(2.5f);
     }
@@ -206,6 +208,8 @@ public static class Program
                 .Concat(group.Key.GetComponentsInChildren<Image>().Where(i => i.name == "Highlight" && Visible(i)).Select(i => " [selected]"));
             output.WriteLine("  " + group.Key.name + ": " + string.Join(" | ", parts) + string.Concat(marks));
         }
+        // What the game printed (Debug.Log, print) since the last screen.
+        for (; logsShown < Host.Logs.Count; logsShown++) output.WriteLine("  log: " + Host.Logs[logsShown]);
         return output.ToString();
     }
 }
