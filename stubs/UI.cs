@@ -37,8 +37,5 @@ namespace UnityEngine.UI
 
     public class RawImage : MaskableGraphic { }
 
-    public class LayoutElement : Behaviour
-    {
-        public float preferredHeight = -1;
-    }
+    public class LayoutElement : Behaviour { }
 }
