@@ -195,7 +195,7 @@ public static class Program
             var list = go.GetComponent<ListLayout>();
             var fit = go.GetComponent<FitText>();
             var rect = (RectTransform)go.transform;
-            if ((list != null || (fit != null && go.activeInHierarchy && Visible(go.GetComponent<Text>()))) && true)
+            if (list != null || (fit != null && go.activeInHierarchy && Visible(go.GetComponent<Text>())))
                 output.WriteLine("  (" + go.name + " scrolled to y=" + rect.anchoredPosition.y.ToString("0", CultureInfo.InvariantCulture) + ")");
         }
         // Texts of one parent share a line, as the rows of a list or a panel.

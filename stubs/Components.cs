@@ -105,7 +105,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public float volume = 1f;
         bool playing, paused;
         float startTime, pausedAt;
 

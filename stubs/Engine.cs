@@ -364,7 +364,6 @@ namespace UnityEngine
         internal static void Frame(float step)
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = step;
             Time.deltaTime = step * Time.timeScale;
             Time.time += Time.deltaTime;
             Time.unscaledTime += step;
