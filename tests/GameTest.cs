@@ -13,6 +13,7 @@ using Xunit;
 public abstract class GameTest : IDisposable
 {
     protected readonly string saves = Path.Combine(Path.GetTempPath(), "21days-test-" + Guid.NewGuid().ToString("N"));
+    protected int seed = 7;
 
     protected void Boot(params string[] args)
     {
@@ -20,7 +21,7 @@ public abstract class GameTest : IDisposable
         // only once per process.
         Host.PersistentDataPath = saves;
         if (!PlayerPrefs.HasKey("language")) PlayerPrefs.SetString("language", "eng");
-        Program.Boot(args.Concat(new[] { "--saves", saves }).ToArray(), 7);
+        Program.Boot(args.Concat(new[] { "--saves", saves }).ToArray(), seed);
     }
 
     /// <summary>Runs the command lines and returns the screen after the last.</summary>

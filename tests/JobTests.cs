@@ -47,16 +47,17 @@ public class JobTests : GameTest
     [Fact]
     public void DaySelectMovesOverSavedDaysAndLoadsOne()
     {
-        SaveDays(3);
+        SaveDays(9);
         Boot();
-        Assert.Contains("Week 1: 0 (dim) | 1 (gray) | 2 (gray) | 3 | 4 (dim)", Do("down", "down", "space"));
-        Assert.Contains("| 3 | 4 (dim)", Do("right", "down"));
+        Assert.Contains("Week 2: 7 (gray) | 8 (gray) | 9 | 10 (dim)", Do("down", "down", "space"));
+        Assert.Contains("Week 1: 0 (dim) | 1 (gray) | 2 | 3 (gray)", Do("right", "up"));
         Assert.DoesNotContain("Week 1", Do("esc"));
-        Assert.Contains("| 2 | 3 (gray)", Do("space", "left"));
+        Assert.Contains("Week 2: 7 (gray) | 8 | 9 (gray)", Do("space", "up", "left", "left", "down"));
         Do("space");
         Assert.Equal("dorm_room", Host.SceneName);
-        Assert.Equal(2, Status.day);
-        Assert.False(File.Exists(SavePath(3)));
+        Assert.Equal(8, Status.day);
+        Assert.True(File.Exists(SavePath(8)));
+        Assert.False(File.Exists(SavePath(9)));
         NoErrors();
     }
 
@@ -214,6 +215,8 @@ public class JobTests : GameTest
         Do("esc");
         Assert.Equal(GameManager.State.Idle, GameManager.instance.state);
         Assert.Equal(1f, Time.timeScale);
+        Do("hold right 3", "space", "esc", "esc");
+        Assert.Equal(GameManager.State.IsInDialogue, GameManager.instance.state);
         Do("esc", "space");
         Assert.Equal("start_menu", Host.SceneName);
         Assert.Null(GameObject.FindGameObjectWithTag("GameController"));
@@ -350,5 +353,15 @@ public class JobTests : GameTest
         NoErrors();
         var files = Directory.GetFiles(Path.Combine(Application.dataPath, "Resources/XMLs/Dialogue"), "Dialogue*.xml");
         Assert.Equal(files.Select(Path.GetFileName).OrderBy(f => f), Host.Logs.Where(l => l.StartsWith("Dialogue")).OrderBy(f => f));
+
+        // A dialogue without its Korean translation is reported.
+        string data = Path.Combine(saves, "data"), real = Host.DataPath;
+        Directory.CreateDirectory(Path.Combine(data, "Resources/XMLs/Dialogue/eng"));
+        File.WriteAllText(Path.Combine(data, "Resources/XMLs/Dialogue/Dialogue_a.xml"), "<Dialogue start='a'/>");
+        File.WriteAllText(Path.Combine(data, "Resources/XMLs/Dialogue/eng/Dialogue_a.xml"), "<Translation/>");
+        Host.DataPath = data;
+        try { Boot("dialogue_check"); }
+        finally { Host.DataPath = real; }
+        Assert.Contains(Host.Errors, e => e.Contains("NullReference"));
     }
 }

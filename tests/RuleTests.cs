@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using System.Xml;
 using UnityEngine;
 using Xunit;
@@ -20,6 +21,11 @@ public class RuleTests : GameTest
     [InlineData("10 / 4", "2.5")]
     [InlineData("Money >= 100 && !tentOpen", "True")]
     [InlineData("tentOpen || Money < 100", "False")]
+    // Relational operators do not chain: parsing stops at the second "<".
+    [InlineData("1 < 2 < 0", "True")]
+    // The right operand picks the comparison: booleans here, numbers (false is 0) below.
+    [InlineData("Money == tentOpen", "True")]
+    [InlineData("!tentOpen == 0", "True")]
     public void ExpressionsFollowPrecedenceOverStatuses(string text, string expected)
     {
         Boot("--map", "dorm_room", "Money=150");
@@ -52,6 +58,8 @@ public class RuleTests : GameTest
         ResultNode.ParseXml(Xml("<EventResult id='r'><Hunger>30</Hunger><Mental>-2.7</Mental><Money>-20</Money>"
             + "<tentOpen>1 == 1</tentOpen><Receipt>food_bread</Receipt><ReceiptType>receipt_type_food</ReceiptType></EventResult>")).Execute();
         Assert.Equal(new[] { 100, 68, 130 }, new[] { Status.hunger, Status.mental, Status.money });
+        ResultNode.ParseXml(Xml("<EventResult id='m'><Mental>-90</Mental></EventResult>")).Execute();
+        Assert.Equal(0, Status.mental);
         Assert.True(Status.statusDic["tentOpen"].boolValue);
         var receipt = ReceiptManager.instance.typeDic["receipt_type_food"][0];
         Assert.Equal(("food_bread", -20), (receipt.name, receipt.money));
@@ -62,18 +70,34 @@ public class RuleTests : GameTest
     {
         Boot("--map", "dorm_room", "Money=150");
         var d = new Dialogue { startId = "r", fileName = "Test" };
-        d.nodeDic["r"] = ResultNode.ParseXml(Xml("<EventResult id='r'><Money>-100</Money><Next>c</Next></EventResult>"));
+        d.nodeDic["r"] = ResultNode.ParseXml(Xml("<EventResult id='r'><Money>-100</Money><tentOpen>1 == 1</tentOpen><Next>s</Next></EventResult>"));
+        d.nodeDic["s"] = ResultNode.ParseXml(Xml("<EventResult id='s'><Money>-30</Money><Next>c</Next></EventResult>"));
         d.nodeDic["c"] = ConditionNode.ParseXml(Xml("<Condition id='c'><Cond><If>Money &lt; 100</If><Next>t</Next></Cond><Next>u</Next></Condition>"));
         d.nodeDic["t"] = TalkingNode.ParseXml(Xml("<Talking id='t' important='1'><Text0>x</Text0></Talking>"));
         d.nodeDic["u"] = TalkingNode.ParseXml(Xml("<Talking id='u' important='-1'><Text0>y</Text0></Talking>"));
         var manager = DialogueManager.instance;
         Assert.True(manager.IsDialogueNew(d));
         Assert.Equal(150, Status.money);
+        Assert.False(Status.statusDic["tentOpen"].boolValue);
         manager.SetDialogueNew("Test", "t", false);
         Assert.False(manager.IsDialogueNew(d));
         Status.money = 250;
         manager.SetDialogueNew("Test", "u", false);
         Assert.True(manager.IsDialogueNew(d));
+    }
+
+    [Fact]
+    public void DialogueTurnsToTheNpcShowsAndHidesAPictureAndHidesAnObject()
+    {
+        seed = 1; // with seed 1 the park's Prob draw is below 50, so the pigeon flies off
+        Boot("--map", "park", "--door", "door_map");
+        Assert.Contains("Player at x=3.6, facing left", Do("hold right 3.2", "space"));
+        Assert.Contains("[picture: village]", Do("space"));
+        Assert.Contains("Ha, the pigeon flew away.", Do("space"));
+        string screen = Do("wait 2");
+        Assert.DoesNotContain("[picture: village]", screen);
+        Assert.DoesNotContain("Pigeon", screen);
+        Assert.True(Status.statusDic["pigeonFlown"].boolValue);
     }
 
     [Fact]
@@ -87,6 +111,10 @@ public class RuleTests : GameTest
         Assert.Equal(2, Status.statusDic["LanguageLevel"].intValue);
         Assert.True(Status.statusDic["restaurantOpen"].boolValue);
         Assert.False(Status.statusDic["tentOpen"].boolValue);
+
+        // A line without a text for the level falls back to the highest level below it.
+        Boot("--map", "factory", "--door", "door_map", "LanguageLevel=2");
+        Assert.Contains("Need work? Four hours, 80 siri.", Do("hold right 3", "space"));
     }
 
     [Fact]
@@ -111,15 +139,17 @@ public class RuleTests : GameTest
         Assert.Equal(saved, File.Exists(SavePath(22)));
     }
 
-    [Fact]
-    public void FamilyCostsFollowTheMoneyFromDay22()
+    [Theory]
+    [InlineData(520, 200, 100, 200, "20")]
+    [InlineData(100, 100, 50, 100, "-150 (red)")]
+    public void FamilyCostsFollowTheMoneyFromDay22WithAFloor(int money, int food, int school, int rent, string left)
     {
-        Boot("--scene", "receipt", "Day=22", "Money=520");
+        Boot("--scene", "receipt", "Day=22", "Money=" + money);
         string screen = Program.Screen();
-        Assert.Contains("Family (yellow) | Family food (yellow) | -200 (yellow)", screen);
-        Assert.Contains("Language school (yellow) | -100 (yellow)", screen);
-        Assert.Contains("Rent (yellow) | -200 (yellow)", screen);
-        Assert.Contains("Money left | 20", screen);
+        Assert.Contains("Family (yellow) | Family food (yellow) | -" + food + " (yellow)", screen);
+        Assert.Contains("Language school (yellow) | -" + school + " (yellow)", screen);
+        Assert.Contains("Rent (yellow) | -" + rent + " (yellow)", screen);
+        Assert.Contains("Money left | " + left, screen);
     }
 
     [Theory]
@@ -144,6 +174,34 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void AMistakeAtWorkAddsTheSirenForCrimeAndAShakeOtherwise()
+    {
+        var heard = new System.Collections.Generic.HashSet<string>();
+        bool shaken = false;
+        void Work(string map)
+        {
+            Boot("--map", map, "--door", "door_map");
+            Do("hold right 3", "space", "space");
+            var effects = AudioManager.instance.gameObject.GetComponentsInChildren<AudioSource>()[1];
+            Host.Press(KeyCode.Space);
+            for (int frame = 0; frame < 300; frame++)
+            {
+                Host.Frame();
+                if (effects.isPlaying) heard.Add(effects.clip.name);
+                shaken |= BlackOverlay.instance != null && BlackOverlay.instance.workingImage.rectTransform.anchoredPosition.x != 0;
+            }
+        }
+        Work("back_street");
+        Assert.Equal(new[] { "Crime", "Siren" }, heard);
+        Assert.False(shaken);
+        heard.Clear();
+        seed = 1; // with seed 1 the cafe's Prob draw is below 30, so a plate breaks
+        Work("cafe");
+        Assert.Equal(new[] { "Cafe", "Mistake" }, heard);
+        Assert.True(shaken);
+    }
+
+    [Fact]
     public void MapSaysWhyAPlaceCannotBeVisited()
     {
         Boot("--scene", "map_selection", "Money=10");
@@ -162,6 +220,23 @@ public class RuleTests : GameTest
         Boot("--scene", "map_selection", "Day=4");
         Assert.Contains("Message: Today is the day of prayer. Go to the mosque first.", Do("right", "space"));
         Assert.Equal("map_selection", Host.SceneName);
+    }
+
+    [Fact]
+    public void MapCostsHaveFloorsAndWalkingTakesDoubleTimeWithoutFare()
+    {
+        Boot("--scene", "map_selection", "Money=10");
+        // The example's icons stand 3.2 apart; a place moved next to the bureau gets the floors.
+        GameObject.Find("Place 2").transform.position = GameObject.Find("Place 1").transform.position + new Vector3(0.2f, 0, 0);
+        var map = GameObject.Find("Map").GetComponent<MapSelectScene>();
+        typeof(MapSelectScene).GetMethod("Start", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(map, null);
+        string screen = Program.Screen();
+        Assert.Contains("Place 1: Bureau | 0 min / 0 siri", screen);
+        Assert.Contains("Place 2: Classroom | 5 min / 1 siri", screen);
+        Assert.Contains("Place 0: Dorm | 60 min / 0 siri (red)", screen);
+        Do("left", "space");
+        Assert.Equal("dorm_room", Host.SceneName);
+        Assert.Equal(new[] { 600, 10, 0 }, new[] { Status.time, Status.money, MapManager.instance.tranportMoney });
     }
 
     [Fact]
