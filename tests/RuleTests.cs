@@ -210,7 +210,8 @@ public class RuleTests : GameTest
         Assert.Contains("Message: This place is not open to you yet.", Do("right"));
         Assert.Contains("Message: You cannot go there.", Do("space"));
 
-        Boot("--scene", "map_selection", "Time=1000");
+        Boot("--scene", "map_selection", "Time=1150");
+        Assert.Contains("Place 0: Dorm | 30 min / 15 siri [new]", Program.Screen()); // home never closes
         Assert.Contains("Message: Factory is closed by the time you arrive.", Do("right", "right", "right"));
         Assert.Contains("Message: It will be closed when you get there.", Do("space"));
 
