@@ -119,6 +119,7 @@ public class MapManager : Singleton<MapManager> {
 		xmlDoc.Load(SaveFile(day, "map"));
 		XmlNode body = xmlDoc.SelectSingleNode("Map");
 		curMap = int.Parse(body.Attributes["curMap"].Value);
+		tranportMoney = 0;
 		XmlNodeList visits = body.SelectNodes("CanVisit");
 		for (int i = 0; i < visits.Count && i < canVisit.Length; i++) {
 			canVisit[i] = bool.Parse(visits[i].InnerText);

@@ -23,7 +23,7 @@ public class JobTests : GameTest
     {
         SaveDays(2);
         Boot();
-        Do("down", "space");
+        Assert.Contains("D-day: D-22: 900 siri short", Do("down", "space"));
         Assert.Equal("bureau", Host.SceneName);
         Assert.Equal(0, Status.day);
         Assert.False(File.Exists(SavePath(1)));
@@ -137,7 +137,7 @@ public class JobTests : GameTest
         string screen = Do("right");
         Assert.Contains("Place 2: Classroom | 30 min / 15 siri [selected] [new]", screen);
         Assert.Contains("Message: Language lessons for newcomers.", screen);
-        Do("space");
+        Assert.Contains("D-day: D-22: 915 siri short", Do("space"));
         Assert.Equal("classroom", Host.SceneName);
         Assert.Equal(new[] { 570, 85, 2, 15 }, new[] { Status.time, Status.money, MapManager.instance.curMap, MapManager.instance.tranportMoney });
         NoErrors();
@@ -148,7 +148,9 @@ public class JobTests : GameTest
     {
         Boot("--scene", "food_selection", "Money=10", "Hunger=50");
         Assert.Contains("Dish 1: Bread | Hunger 20 recovered | 5 siri", Program.Screen());
-        Assert.Contains("Food menu: That did not taste like home. | Exit (gray)", Do("space"));
+        string screen = Do("space");
+        Assert.Contains("Food menu: That did not taste like home. | Exit (gray)", screen);
+        Assert.Contains("D-day: D-22: 995 siri short", screen);
         Assert.Equal(new[] { 5, 70, 65 }, new[] { Status.money, Status.hunger, Status.mental });
         Assert.Equal(-5, ReceiptManager.instance.typeDic["receipt_type_food"].Single().money);
         Assert.Contains("Food menu: You do not have enough money.", Do("down", "down", "space"));
@@ -227,11 +229,15 @@ public class JobTests : GameTest
     public void EscMenuDaySelectLoadsADayAndQuitEnds()
     {
         SaveDays(2);
-        Boot("--map", "factory", "--door", "door_map");
+        Boot("--scene", "food_selection");
+        Do("space", "down", "down", "down", "space", "right", "space");
+        Assert.Equal("classroom", Host.SceneName);
         Assert.Contains("| 1 (gray) | 2 |", Do("esc", "down", "space"));
         Do("left", "space");
         Assert.Equal("dorm_room", Host.SceneName);
         Assert.Equal(1, Status.day);
+        Assert.Equal(0, MapManager.instance.tranportMoney);
+        Assert.Empty(ReceiptManager.instance.typeDic);
         Assert.False(File.Exists(SavePath(2)));
         Do("esc", "down", "down", "space");
         Assert.True(Host.QuitRequested);
@@ -242,10 +248,13 @@ public class JobTests : GameTest
     {
         Boot("--map", "dorm_room", "Money=-5");
         Assert.Contains("Status: 0 | 09:00 | -5 (red) | 70% | 60%", Program.Screen());
+        Assert.Contains("D-day: D-22: 1005 siri short", Program.Screen());
         Status.money += 80;
         Host.RunSeconds(0.2f);
         Assert.Contains("Money change: +80", Program.Screen());
-        Assert.Contains("Status: 0 | 09:00 | 75 | 70% | 60%", Do("wait 1"));
+        string screen = Do("wait 1");
+        Assert.Contains("Status: 0 | 09:00 | 75 | 70% | 60%", screen);
+        Assert.Contains("D-day: D-22: 925 siri short", screen);
     }
 
     [Fact]
@@ -291,7 +300,7 @@ public class JobTests : GameTest
     [Fact]
     public void FinalEndingRunsInterviewAndCreditsToTheStartMenu()
     {
-        Boot("--map", "dorm_room", "--door", "bed", "Day=22");
+        Boot("--map", "dorm_room", "--door", "bed", "Day=23");
         Do("space", "space");
         Assert.Equal("ending_final", Host.SceneName);
         Assert.Contains("\"When I came, I had nothing but a phone.\"", Do("wait 3"));

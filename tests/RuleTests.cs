@@ -144,12 +144,14 @@ public class RuleTests : GameTest
     [InlineData(100, 100, 50, 100, "-150 (red)")]
     public void FamilyCostsFollowTheMoneyFromDay22WithAFloor(int money, int food, int school, int rent, string left)
     {
-        Boot("--scene", "receipt", "Day=22", "Money=" + money);
-        string screen = Program.Screen();
+        Boot("--map", "dorm_room", "--door", "bed", "Day=22", "Money=" + money);
+        string screen = Do("space", "space", "space");
         Assert.Contains("Family (yellow) | Family food (yellow) | -" + food + " (yellow)", screen);
         Assert.Contains("Language school (yellow) | -" + school + " (yellow)", screen);
         Assert.Contains("Rent (yellow) | -" + rent + " (yellow)", screen);
         Assert.Contains("Money left | " + left, screen);
+        Do("space");
+        Assert.Equal(new object[] { "dorm_room", 23 }, new object[] { Host.SceneName, Status.day });
     }
 
     [Theory]
