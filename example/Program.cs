@@ -21,7 +21,7 @@ public static class Program
         if (args.Contains("--help") || args.Contains("-h"))
         {
             Console.WriteLine("usage: Example [SCENE] [NAME=VALUE ...] [--scene S | --map M --door D] [--saves DIR] [--settle SECONDS]");
-            Console.WriteLine("commands, one a line: up down left right space enter esc m | hold KEY SECONDS | wait SECONDS");
+            Console.WriteLine("commands, one a line: up down left right space enter esc m | hold KEY[+KEY] SECONDS | wait SECONDS");
             return 0;
         }
         Boot(args, Environment.TickCount);
@@ -48,6 +48,7 @@ public static class Program
         string scene = "start_menu";
         string saves = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "21days");
         bool testing = false;
+        settle = 1f;
         Scenes.testStatusNames.Clear();
         Scenes.testStatusValues.Clear();
         Scenes.testScene = "";
@@ -75,7 +76,7 @@ public static class Program
         Host.Reset(seed);
         logsShown = 0;
         Host.Start(testing ? "testing" : scene);
-        Host.RunSeconds(2.5f);
+        Host.RunSeconds(settle > 0 ? 2.5f : Host.FrameStep);
     }
 
     static KeyCode? Key(string word)
@@ -94,7 +95,7 @@ public static class Program
         return null;
     }
 
-    /// <summary>One command line: a key, "hold KEY SECONDS" or "wait SECONDS"; false if unknown.</summary>
+    /// <summary>One command line: a key, "hold KEY[+KEY] SECONDS" or "wait SECONDS"; false if unknown.</summary>
     public static bool Command(string line)
     {
         string[] words = line.Trim().ToLowerInvariant().Split(' ', StringSplitOptions.RemoveEmptyEntries);
@@ -105,11 +106,12 @@ public static class Program
             Host.RunSeconds(seconds);
             return true;
         }
-        if (words[0] == "hold" && words.Length == 3 && Key(words[1]) != null && float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+        var keys = words.Length == 3 ? words[1].Split('+').Select(Key).ToList() : null;
+        if (words[0] == "hold" && keys != null && keys.All(k => k != null) && float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
         {
-            Host.Hold(Key(words[1]).Value);
+            foreach (var key in keys) Host.Hold(key.Value);
             Host.RunSeconds(seconds);
-            Host.Release(Key(words[1]).Value);
+            foreach (var key in keys) Host.Release(key.Value);
             Settle();
             return true;
         }
@@ -125,12 +127,13 @@ public static class Program
 
     /// <summary>
     /// Runs a second, then on while a fade or a dialogue animation lasts, or a scene has just
-    /// loaded (ten seconds at most).
+    /// loaded (ten seconds at most); with --settle 0, not at all.
     /// </summary>
     static void Settle()
     {
         Host.RunSeconds(settle);
-        for (float t = 0; t < 10 && (Busy() || Time.unscaledTime - Host.SceneLoadedAt < 0.5f); t += Host.FrameStep) Host.Frame();
+        if (settle > 0)
+            for (float t = 0; t < 10 && (Busy() || Time.unscaledTime - Host.SceneLoadedAt < 0.5f); t += Host.FrameStep) Host.Frame();
     }
 
     static GameManager Manager()
@@ -192,6 +195,8 @@ public static class Program
             var image = go.GetComponent<Image>();
             if (image != null && image.sprite != null && Visible(image))
                 output.WriteLine("  [picture: " + image.sprite.name + "]");
+            foreach (var audio in go.GetComponents<AudioSource>().Where(a => a.isPlaying && a.clip != null))
+                output.WriteLine("  [sound: " + audio.clip.name + "]");
             var list = go.GetComponent<ListLayout>();
             var fit = go.GetComponent<FitText>();
             var rect = (RectTransform)go.transform;

@@ -117,6 +117,7 @@ public static class Scenes
         var player = Person<Player>("Player", "", 0);
         player.gameObject.tag = "Player";
         player.GetComponent<BoxCollider2D>().size = new Vector2(1, 2);
+        player.GetComponent<BoxCollider2D>().isTrigger = false;
         foreach (var p in people) Person<Npc>(p.name, p.dialogue, p.x);
     }
 
@@ -266,6 +267,7 @@ public static class Scenes
         Walkway(new[] { ("Stranger", "Dialogue_start_scene", 3f) });
         var blocker = Obj("Blocker", null, 6, 0);
         blocker.AddComponent<SpriteRenderer>().sprite = Host.MakeSprite("blocker", 1, 2);
+        blocker.AddComponent<BoxCollider2D>().size = new Vector2(1, 2);
         blocker.AddComponent<ColliderForStartScene>().checkId = "startSceneTalked";
         Person<Npc>("door_bureau", "Dialogue_door_start", 8);
     }

@@ -71,6 +71,7 @@ namespace UnityEngine
     {
         public bool isTrigger;
         public Vector2 offset;
+        internal Vector3? lastPosition;
         public virtual Bounds bounds { get { return new Bounds(transform.position + (Vector3)offset, Vector3.zero); } }
     }
 

@@ -361,6 +361,18 @@ namespace UnityEngine
                 }
         }
 
+        /// <summary>Two solid colliders don't overlap: one that moved since the last frame goes back.</summary>
+        static void Solids()
+        {
+            var solids = SceneObjects().Where(o => o.activeInHierarchy)
+                .SelectMany(o => o.components.OfType<Collider2D>()).Where(c => c.enabled && !c.destroyed && !c.isTrigger).ToList();
+            foreach (var a in solids)
+                foreach (var b in solids)
+                    if (a.gameObject != b.gameObject && a.lastPosition != null && !a.transform.position.Equals(a.lastPosition.Value) && Overlap(a, b))
+                        a.transform.position = a.lastPosition.Value;
+            foreach (var c in solids) c.lastPosition = c.transform.position;
+        }
+
         internal static void Frame(float step)
         {
             Time.frameCount++;
@@ -382,6 +394,7 @@ namespace UnityEngine
             }
             foreach (var inv in invokes.ToList())
                 if (Time.time >= inv.time && invokes.Remove(inv) && !inv.owner.destroyed) Send(inv.owner, inv.method);
+            Solids();
 
             foreach (var pair in tweens.ToList())
             {

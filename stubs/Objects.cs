@@ -73,6 +73,14 @@ namespace UnityEngine
             return default(T);
         }
 
+        public T[] GetComponents<T>()
+        {
+            var list = new List<T>();
+            foreach (var c in components)
+                if (c is T t && !c.destroyed) list.Add(t);
+            return list.ToArray();
+        }
+
         public T[] GetComponentsInChildren<T>()
         {
             var list = new List<T>();

@@ -90,11 +90,7 @@ public class JobTests : GameTest
         Assert.Equal(-6f, player.position.x);
         Do("hold right 1");
         Assert.InRange(player.position.x, -3.1f, -2.9f);
-        Host.Hold(KeyCode.LeftArrow);
-        Host.Hold(KeyCode.RightArrow);
-        Host.RunSeconds(1);
-        Host.Release(KeyCode.LeftArrow);
-        Host.Release(KeyCode.RightArrow);
+        Do("hold left+right 1");
         Assert.InRange(player.position.x, -3.1f, -2.9f);
         Assert.Contains("Need work? Four hours, 80 siri.", Do("hold right 2", "space"));
         Assert.Equal(GameManager.State.IsInDialogue, GameManager.instance.state);
@@ -116,13 +112,11 @@ public class JobTests : GameTest
     [Fact]
     public void WorkCoversTheScreenWithItsPictureAndPaysBesideTheNpc()
     {
-        Boot("--map", "factory", "--door", "door_map", "Money=55");
-        Do("hold right 3", "space", "space");
-        Host.Press(KeyCode.Space);
-        Host.RunSeconds(1f);
-        string screen = Program.Screen();
+        Boot("--map", "factory", "--door", "door_map", "Money=55", "--settle", "0");
+        string screen = Do("wait 2.5", "hold right 3", "space", "wait 1", "space", "wait 1", "space", "wait 1", "space", "wait 1");
         Assert.Contains("(black screen)", screen);
         Assert.Contains("[picture: Factory]", screen);
+        Assert.Contains("[sound: Factory]", screen);
         Do("wait 3");
         Assert.Equal(2f, GameObject.FindGameObjectWithTag("Player").transform.position.x, 3);
         Assert.Equal(new[] { 135, 60, 40, 780 }, new[] { Status.money, Status.mental, Status.hunger, Status.time });
@@ -249,12 +243,11 @@ public class JobTests : GameTest
         Boot("--map", "dorm_room", "Money=-5");
         Assert.Contains("Status: 0 | 09:00 | -5 (red) | 70% | 60%", Program.Screen());
         Assert.Contains("D-day: D-22: 1005 siri short", Program.Screen());
-        Status.money += 80;
-        Host.RunSeconds(0.2f);
-        Assert.Contains("Money change: +80", Program.Screen());
-        string screen = Do("wait 1");
-        Assert.Contains("Status: 0 | 09:00 | 75 | 70% | 60%", screen);
-        Assert.Contains("D-day: D-22: 925 siri short", screen);
+        Boot("--scene", "food_selection", "Money=100", "Hunger=50", "--settle", "0");
+        string screen = Do("wait 2.5", "space", "wait 0.2");
+        Assert.Contains("Money change: -5", screen);
+        Assert.Contains("Status: 0 | 09:00 | 98 | 68% | 58%", screen);
+        Assert.Contains("Status: 0 | 09:00 | 95 | 65% | 70%", Do("wait 1"));
     }
 
     [Fact]
@@ -315,8 +308,9 @@ public class JobTests : GameTest
     [Fact]
     public void SlideShowFadesItsPicturesThenQuits()
     {
-        Boot("slide_show");
-        Assert.Contains("[picture: slide 2]", Do("wait 0.3"));
+        Boot("slide_show", "--settle", "0");
+        Assert.Contains("[picture: slide 1]", Program.Screen());
+        Assert.Contains("[picture: slide 2]", Do("wait 1.6"));
         Do("wait 3");
         Assert.True(Host.QuitRequested);
     }
@@ -338,10 +332,12 @@ public class JobTests : GameTest
     public void StartSceneBlockerHidesOnceItsFlagIsSet()
     {
         Boot("start_scene_1");
-        Assert.Contains("Blocker at x=6.0", Program.Screen());
-        string screen = Do("hold right 1", "space", "space", "space");
+        Assert.Contains("Player at x=5.0", Do("hold right 3"));
+        string screen = Do("hold left 0.7", "space", "space", "space");
         Assert.True(Status.statusDic["startSceneTalked"].boolValue);
         Assert.DoesNotContain("Blocker", screen);
+        Do("hold right 1.5", "space", "space");
+        Assert.Equal("bureau", Host.SceneName);
         NoErrors();
     }
 
