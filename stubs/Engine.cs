@@ -331,10 +331,15 @@ namespace UnityEngine
                 if (c is MonoBehaviour b && b.isActiveAndEnabled) Send(b, message, other);
         }
 
+        static List<Collider2D> Colliders()
+        {
+            return SceneObjects().Where(o => o.activeInHierarchy)
+                .SelectMany(o => o.components.OfType<Collider2D>()).Where(c => c.enabled && !c.destroyed).ToList();
+        }
+
         static void Physics()
         {
-            var colliders = SceneObjects().Where(o => o.activeInHierarchy)
-                .SelectMany(o => o.components.OfType<Collider2D>()).Where(c => c.enabled && !c.destroyed).ToList();
+            var colliders = Colliders();
             var now = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
@@ -364,8 +369,7 @@ namespace UnityEngine
         /// <summary>Two solid colliders don't overlap: one that moved since the last frame goes back.</summary>
         static void Solids()
         {
-            var solids = SceneObjects().Where(o => o.activeInHierarchy)
-                .SelectMany(o => o.components.OfType<Collider2D>()).Where(c => c.enabled && !c.destroyed && !c.isTrigger).ToList();
+            var solids = Colliders().Where(c => !c.isTrigger).ToList();
             foreach (var a in solids)
                 foreach (var b in solids)
                     if (a.gameObject != b.gameObject && a.lastPosition != null && !a.transform.position.Equals(a.lastPosition.Value) && Overlap(a, b))
