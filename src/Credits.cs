@@ -41,10 +41,10 @@ public class Credits : MonoBehaviour {
 
         creditText.text = listForCredit;
         rectForCredit = creditGO.GetComponent<RectTransform>();
-        // Pixels per second, so one screen height takes animDuration seconds; for example a
-        // 1080-pixel canvas over 20 seconds moves 54 px/s. An animDuration of zero makes the speed
+        // Canvas units per second, so one canvas height takes animDuration seconds; for example a
+        // 1080-unit canvas over 20 seconds moves 54 units/s. An animDuration of zero makes the speed
         // infinite.
-        speed = canvas.pixelRect.height / animDuration;
+        speed = canvas.GetComponent<RectTransform>().rect.height / animDuration;
 
         Singleton<GameManager>.instance.state = GameManager.State.IsInTransition;
         GameObject gameUI = GameObject.FindGameObjectWithTag("GameMainUI");

@@ -28,6 +28,7 @@ public class Dialogue
         XmlNodeList dialogueNodeList = xmldoc.SelectSingleNode("Translation").ChildNodes;
         foreach (XmlNode node in dialogueNodeList)
         {
+            if (node.NodeType != XmlNodeType.Element) continue;
             id2Text.Add(node.Attributes["id"].Value, node.InnerText);
         }
     }
@@ -374,6 +375,7 @@ public class ResultNode : DialogueNode
         XmlNodeList dialogueNodeList = xml.ChildNodes;
         foreach(XmlNode node in dialogueNodeList)
         {
+            if(node.NodeType != XmlNodeType.Element) continue;
             if(node.Name == "Next")
             {
                 resultNode.nextId = node.InnerText;

@@ -367,7 +367,9 @@ public class DialogueManager : Singleton<DialogueManager> {
 				}
 
 
-				talkingNpc.ShowTalkingBalloon();
+				if (talkingNpc != null) {
+					talkingNpc.ShowTalkingBalloon();
+				}
 			}
 
 			// Falls back to lower language levels until a text exists, so texts[0] must never be

@@ -57,6 +57,8 @@ public class DialogueUI : MonoBehaviour {
 
 	//selection image uis alpha값을 조정하는 코루틴 변수
 	private Coroutine runningSelectionImgCoroutine;
+	// True while that coroutine holds its count in animationCnt.
+	private bool selectionImgCounted;
 
 	//게임 오브젝트가 생성될 때 초기화
 	void Start () {
@@ -175,12 +177,16 @@ public class DialogueUI : MonoBehaviour {
 	private void StopSelectionImgRoutine() {
 		if(runningSelectionImgCoroutine != null) {
 			StopCoroutine(runningSelectionImgCoroutine);
+			// A stopped routine never reaches its own decrement.
+			if(selectionImgCounted) animationCnt--;
+			selectionImgCounted = false;
 		}
 	}
 
 	//selection image ui을 show boolean에 따라 나타나거나 사라지게 하는 Coroutine
 	private IEnumerator ShowSelectionImgRoutine(bool show) {
 		animationCnt++;
+		selectionImgCounted = true;
 
 		Color toColor;
 		if(!show) toColor = Color.clear;
@@ -196,6 +202,7 @@ public class DialogueUI : MonoBehaviour {
 		selectionImgs[1].color = toColor;
 
 		animationCnt--;
+		selectionImgCounted = false;
 	}
 
 	//대화 시작 animation 쓰레드 실행
@@ -227,6 +234,7 @@ public class DialogueUI : MonoBehaviour {
 		// forced to 0 next.
 		StopAllCoroutines();
 		animationCnt = 0;
+		selectionImgCounted = false;
 
 		// Checks for null because this also runs from Start and on scene load, when the main
 		// camera may have no CameraManager.

@@ -58,6 +58,8 @@ public class InputManager : Singleton<InputManager>{
 
 		switch (GameManager.instance.state) {
 			case GameManager.State.Idle:
+				// Scenes such as the intro have no Player to move.
+				if (player == null) break;
 				if (InputKey.Space.Down) {
 					// Interact
 					player.Interact();

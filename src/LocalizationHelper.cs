@@ -31,6 +31,7 @@ public class LocalizationHelper {
 		XmlNode body = xmlDoc.SelectSingleNode("Dictionary");
 		localizationDic.Clear();
 		foreach (XmlNode node in body.ChildNodes) {
+			if (node.NodeType != XmlNodeType.Element) continue;
 			localizationDic.Add(node.Name, node.InnerText);
 		}
 
@@ -40,6 +41,7 @@ public class LocalizationHelper {
 		body = xmlDoc.SelectSingleNode("Dictionary");
 		mailDic.Clear();
 		foreach (XmlNode node in body.ChildNodes) {
+			if (node.NodeType != XmlNodeType.Element) continue;
 			mailDic.Add(node.Name, node.InnerText);
 		}
 	}

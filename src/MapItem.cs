@@ -67,6 +67,8 @@ public class MapItem : MonoBehaviour
             case MapItemState.CanGo:
                 iconRenderer.sprite = iconCanGo;
                 iconRenderer.color = Color.white;
+                titleText.color = Color.white;
+                timeText.color = Color.white;
                 break;
 
             case MapItemState.Closed:

@@ -28,6 +28,7 @@ public class StatusUI : MonoBehaviour {
 	private int money;
 	private int mental;
 	private int hunger;
+	private Coroutine showDeltasRoutine;
 
     /// <summary>
     /// Set by EscMenu before a day is loaded; it stops Update until the new scene loads, so the
@@ -81,10 +82,9 @@ public class StatusUI : MonoBehaviour {
 
 			ShowDeltaUIs(deltaMoney, deltaMental, deltaHunger);
 
-			// A string-based StopCoroutine does not stop a routine started from an IEnumerator, so
-			// an earlier ShowDeltas can keep running alongside the new one.
-			StopCoroutine("ShowDeltas");
-			StartCoroutine(ShowDeltas(money, cMoney, mental, cMental, hunger, cHunger));
+			// Stops an earlier ShowDeltas so only one routine writes the texts.
+			if(showDeltasRoutine != null) StopCoroutine(showDeltasRoutine);
+			showDeltasRoutine = StartCoroutine(ShowDeltas(money, cMoney, mental, cMental, hunger, cHunger));
 
 			money = cMoney;
 			mental = cMental;

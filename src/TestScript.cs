@@ -137,6 +137,7 @@ public class TestScript : MonoBehaviour
         }
 
         sw.Flush();
+        sw.Close();
 
         print("Dialogue Text Count : " + dialogues.Count);
         print("Dialogue Node Count : " + totalNodeCount);

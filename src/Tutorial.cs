@@ -22,9 +22,9 @@ public class Tutorial : MonoBehaviour
     /// </summary>
     public void ChangeTexts()
     {
-        // Stored already localized, and GuideText localizes nextText again when it swaps.
-        rightGuide.nextText = "tutorial_bureau_2".Localized();
-        leftGuide.nextText = "tutorial_bureau_3".Localized();
+        // Stored as keys; GuideText localizes nextText when it swaps.
+        rightGuide.nextText = "tutorial_bureau_2";
+        leftGuide.nextText = "tutorial_bureau_3";
         
         door.SetActive(true);
     }

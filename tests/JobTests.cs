@@ -198,6 +198,25 @@ public class JobTests : GameTest
         Assert.Contains("I miss them.", Do("space"));
         Assert.Equal(GameManager.State.IsInDialogue, GameManager.instance.state);
         NoErrors();
+
+        // A line whose speaker is not in the scene is shown all the same.
+        string data = Path.Combine(saves, "data"), real = Host.DataPath;
+        foreach (var file in Directory.GetFiles(Path.Combine(real, "Resources"), "*", SearchOption.AllDirectories))
+        {
+            string copy = Path.Combine(data, Path.GetRelativePath(real, file));
+            Directory.CreateDirectory(Path.GetDirectoryName(copy));
+            File.Copy(file, copy);
+        }
+        string computer = Path.Combine(data, "Resources/XMLs/Dialogue/Dialogue_computer.xml");
+        File.WriteAllText(computer, File.ReadAllText(computer).Replace("<Npc>Player</Npc><Text0>m2", "<Npc>Wife</Npc><Text0>m2"));
+        Host.DataPath = data;
+        try
+        {
+            Boot("--map", "dorm_room", "--door", "computer");
+            Assert.Contains("I miss them.", Do("space", "space", "space"));
+        }
+        finally { Host.DataPath = real; }
+        NoErrors();
     }
 
     [Fact]
@@ -349,6 +368,11 @@ public class JobTests : GameTest
         Assert.Equal(777, Status.money);
         Assert.True(Status.statusDic["tentOpen"].boolValue);
         Assert.Equal(-6f, GameObject.FindGameObjectWithTag("Player").transform.position.x);
+
+        // A scene without a Player, such as the intro, takes keys in Idle.
+        Boot("Day=3", "--scene", "intro");
+        Do("space");
+        NoErrors();
     }
 
     [Fact]
@@ -359,13 +383,24 @@ public class JobTests : GameTest
         var files = Directory.GetFiles(Path.Combine(Application.dataPath, "Resources/XMLs/Dialogue"), "Dialogue*.xml");
         Assert.Equal(files.Select(Path.GetFileName).OrderBy(f => f), Host.Logs.Where(l => l.StartsWith("Dialogue")).OrderBy(f => f));
 
-        // A dialogue without its Korean translation is reported.
-        string data = Path.Combine(saves, "data"), real = Host.DataPath;
-        Directory.CreateDirectory(Path.Combine(data, "Resources/XMLs/Dialogue/eng"));
-        File.WriteAllText(Path.Combine(data, "Resources/XMLs/Dialogue/Dialogue_a.xml"), "<Dialogue start='a'/>");
-        File.WriteAllText(Path.Combine(data, "Resources/XMLs/Dialogue/eng/Dialogue_a.xml"), "<Translation/>");
+        // XML comments in a result and in the translations are skipped; a dialogue without its
+        // Korean translation is reported.
+        string data = Path.Combine(saves, "data"), real = Host.DataPath, dir = Path.Combine(data, "Resources/XMLs/Dialogue/");
+        foreach (var lang in new[] { "eng/", "kor/" })
+        {
+            Directory.CreateDirectory(dir + lang);
+            File.WriteAllText(dir + lang + "Dialogue_b.xml", "<Translation><!-- note --><Text id='b'>b</Text></Translation>");
+        }
+        File.WriteAllText(dir + "Dialogue_b.xml", "<Dialogue start='b'><EventResult id='b'><!-- pay the rent --><Money>1</Money></EventResult></Dialogue>");
         Host.DataPath = data;
-        try { Boot("dialogue_check"); }
+        try
+        {
+            Boot("dialogue_check");
+            NoErrors();
+            File.WriteAllText(dir + "Dialogue_a.xml", "<Dialogue start='a'/>");
+            File.WriteAllText(dir + "eng/Dialogue_a.xml", "<Translation/>");
+            Boot("dialogue_check");
+        }
         finally { Host.DataPath = real; }
         Assert.Contains(Host.Errors, e => e.Contains("NullReference"));
     }
