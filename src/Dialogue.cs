@@ -595,10 +595,9 @@ public class Expression
         // Space tokens are dropped only after a token has been consumed, which is why the input is
         // trimmed here, so that no leading space becomes the first token.
         match = System.Text.RegularExpressions.Regex.Match(s.Trim(), pattern);
-        Expression result = expression();
-        return result;
+        return expression();
     }
-    static string peak()
+    static string peek()
     {
         if (match != null && match.Success)
         {
@@ -641,7 +640,7 @@ public class Expression
 
     public static Expression factor()
     {
-        string t = peak();
+        string t = peek();
         if( t == null)
         {
             return null;
@@ -681,13 +680,13 @@ public class Expression
     public static Expression term3()
     {
         Expression e1 = factor();
-        string op = peak();
+        string op = peek();
         while (op != null && System.Array.IndexOf(mulOp, op) >= 0)
         {
             nextToken();
             Expression e2 = factor();
             e1 = new EBinOp(op, e1, e2);
-            op = peak();
+            op = peek();
         }
         return e1;
     }
@@ -696,7 +695,7 @@ public class Expression
     /// </summary>
     public static Expression term2()
     {
-        string op = peak();
+        string op = peek();
         bool isMinus = false;
         if (op == "-")
         {
@@ -706,20 +705,20 @@ public class Expression
         Expression e1 = term3();
         if(isMinus)
             e1 = new EUnOp("-", e1);
-        op = peak();
+        op = peek();
         while (op != null && System.Array.IndexOf(addOp, op) >= 0)
         {
             nextToken();
             Expression e2 = term3();
             e1 = new EBinOp(op, e1, e2);
-            op = peak();
+            op = peek();
         }
         return e1;
     }
     public static Expression term1()
     {
         Expression e1 = term2();
-        string op = peak();
+        string op = peek();
         // Relational operators do not chain. In "a<b<c" the second "<" is left unconsumed, and
         // parsing stops there.
         if (op != null && System.Array.IndexOf(relOp, op) >= 0)
@@ -727,31 +726,31 @@ public class Expression
             nextToken();
             Expression e2 = term2();
             e1 = new EBinOp(op, e1, e2);
-            op = peak();
+            op = peek();
         }
         return e1;
     }
     public static Expression simpleexpr()
     {
         Expression result = term1();
-        string op = peak();
+        string op = peek();
         while (op != null && System.Array.IndexOf(andOp, op) >= 0)
         {
             nextToken();
             result = new EBinOp(op, result, term1());
-            op = peak();
+            op = peek();
         }
         return result;
     }
     public static Expression expression()
     {
         Expression result = simpleexpr();
-        string op = peak();
+        string op = peek();
         while (op != null && System.Array.IndexOf(orOp, op) >= 0)
         {
             nextToken();
             result = new EBinOp(op, result, simpleexpr());
-            op = peak();
+            op = peek();
         }
         return result;
     }
@@ -808,7 +807,7 @@ public class EIdent : Expression
     {
         if(this.status.GetEType() == EType.Number)
         {
-            return (float)this.status.intValue;
+            return this.status.intValue;
         }
         return 0;
     }
@@ -817,7 +816,7 @@ public class EIdent : Expression
     {
         if (this.status.GetEType() == EType.Boolean)
         {
-            return (bool)this.status.boolValue;
+            return this.status.boolValue;
         }
         return false;
     }
@@ -977,24 +976,22 @@ public class EBinOp : Expression
         }
         else
         {
-            // Despite the names, rval holds the left operand and lval the right, so "a > b" tests
-            // a > b.
-            float rval = this.lhs.GetValue();
-            float lval = this.rhs.GetValue();
+            float lval = this.lhs.GetValue();
+            float rval = this.rhs.GetValue();
             switch (this.oper)
             {
                 case Op.Equal:
-                    return rval == lval;
+                    return lval == rval;
                 case Op.Greater:
-                    return rval > lval;
+                    return lval > rval;
                 case Op.GreaterEqual:
-                    return rval >= lval;
+                    return lval >= rval;
                 case Op.Lesser:
-                    return rval < lval;
+                    return lval < rval;
                 case Op.LesserEqual:
-                    return rval <= lval;
+                    return lval <= rval;
                 case Op.NotEqual:
-                    return rval != lval;
+                    return lval != rval;
                 default:
                     return false;
             }
