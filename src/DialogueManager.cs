@@ -108,11 +108,11 @@ public class DialogueManager : Singleton<DialogueManager> {
 		}
 
 		foreach(var pair in statusChangingDic) {
-			Status tmp = StatusManager.instance.statusDic[pair.Key];
-			if (tmp is BooleanStatus) {
-				tmp.boolValue = (pair.Value == 1);
+			Status status = StatusManager.instance.statusDic[pair.Key];
+			if (status is BooleanStatus) {
+				status.boolValue = (pair.Value == 1);
 			} else {
-				tmp.intValue = pair.Value;
+				status.intValue = pair.Value;
 			}
 		}
 
@@ -126,25 +126,25 @@ public class DialogueManager : Singleton<DialogueManager> {
 		XmlNode body = xmlDoc.CreateNode(XmlNodeType.Element, "SavedData", string.Empty);
 		xmlDoc.AppendChild(body);
 
-		var newDictionary = new Dictionary<string, List<string>>();
+		var seenNodeIds = new Dictionary<string, List<string>>();
 		foreach(var pair in isDialogueNew) {
 			var dialogueName = pair.Key.First;
 			var nodeId = pair.Key.Second;
 			var isNew = pair.Value;
 
 			if (!isNew) {
-				if (newDictionary.ContainsKey(dialogueName)) {
-					newDictionary[dialogueName].Add(nodeId);
+				if (seenNodeIds.ContainsKey(dialogueName)) {
+					seenNodeIds[dialogueName].Add(nodeId);
 				}
 				else {
-					List<string> tmp = new List<string>();
-					tmp.Add(nodeId);
-					newDictionary.Add(dialogueName, tmp);
+					List<string> nodeIds = new List<string>();
+					nodeIds.Add(nodeId);
+					seenNodeIds.Add(dialogueName, nodeIds);
 				}
 			}
 		}
 			
-		foreach(var pair in newDictionary) {
+		foreach(var pair in seenNodeIds) {
 			XmlElement dialogue = xmlDoc.CreateElement("Dialogue");
 			dialogue.SetAttribute("name", pair.Key);
 
@@ -357,7 +357,7 @@ public class DialogueManager : Singleton<DialogueManager> {
 			if (npc != null) {
 				GameObject npcObject = GameObject.Find(npc);
 				if (npcObject != null) {
-					talkingNpc = GameObject.Find(npc).GetComponent<Npc>();
+					talkingNpc = npcObject.GetComponent<Npc>();
 				}
 				if ((talkingNpc != null) && (npc != "Player")) {
 					float distX = GameObject.FindGameObjectWithTag("Player").transform.position.x - talkingNpc.transform.position.x;
@@ -438,12 +438,12 @@ public class DialogueManager : Singleton<DialogueManager> {
 			if ((currentNode as WorkingNode).npc != null) {
 				Transform playerTransform = GameObject.FindGameObjectWithTag("Player").transform;
 				Vector3 pos = playerTransform.position;
-				GameObject up = GameObject.Find((currentNode as WorkingNode).npc);
+				GameObject npcObject = GameObject.Find((currentNode as WorkingNode).npc);
 				int dir = (currentNode as WorkingNode).dir;
 
 				// Places the player one full sprite width (two extents) from the npc centre on the
 				// dir side. For example, npc x 3, extents.x 0.5 and dir -1 gives x 2.
-				float posX = up.transform.position.x + (dir * up.GetComponent<SpriteRenderer>().bounds.extents.x) * 2;
+				float posX = npcObject.transform.position.x + (dir * npcObject.GetComponent<SpriteRenderer>().bounds.extents.x) * 2;
 
 				playerTransform.position = new Vector3(posX, pos.y, pos.z);
 			}
