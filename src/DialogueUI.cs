@@ -117,7 +117,7 @@ public class DialogueUI : MonoBehaviour {
 		bool isNewTextVisited = false;
 
 		//대사의 색 설정
-		Color prev;
+		Color toColor;
 		for(int i=0;i<3;i++) {
 			Text curText = texts[i];
 			float x = curText.rectTransform.anchoredPosition.x;
@@ -125,20 +125,20 @@ public class DialogueUI : MonoBehaviour {
 			// known, otherwise light gray.
 			if(levels[i] == 0) {
 				//대사의 색
-				if(npc == null) prev = Color.gray;
-				else if(colorDic.ContainsKey(npc)) prev = colorDic[npc];
-				else prev = lightGray;
+				if(npc == null) toColor = Color.gray;
+				else if(colorDic.ContainsKey(npc)) toColor = colorDic[npc];
+				else toColor = lightGray;
 				//새로운 text는 바닥에 뿌옇게 생성
 				if(isNewTextVisited) continue;
 				curText.rectTransform.anchoredPosition = new Vector2(x, startY);
 				curText.text = text;
-				StartCoroutine(FadingCoroutine(prev, curText));
+				StartCoroutine(FadingCoroutine(toColor, curText));
 				isNewTextVisited = true;
 			} else if(levels[i] == 1) {
 				//대사의 색
-				prev = Color.Lerp(curText.color, Color.black, 0.3f);
+				toColor = Color.Lerp(curText.color, Color.black, 0.3f);
 				StartCoroutine(RisingCoroutine(curText));
-				StartCoroutine(FadingCoroutine(prev, curText));
+				StartCoroutine(FadingCoroutine(toColor, curText));
 			} else {
 				//최상단 text ui는 상승하며 사라짐
 				StartCoroutine(RisingCoroutine(curText));
@@ -277,7 +277,7 @@ public class DialogueUI : MonoBehaviour {
 		} else {
 			for(int i=0; i<1; i++) {
 				yStart[i] = maskImgs[i].rectTransform.anchoredPosition.y;
-				nextY[i] = (i == 0) ? 0.0f : 0.0f;
+				nextY[i] = 0.0f;
 				x[i] = maskImgs[i].rectTransform.anchoredPosition.x;
 			}
 		}
