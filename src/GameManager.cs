@@ -74,8 +74,7 @@ public class GameManager : Singleton<GameManager> {
 		// Loading day N discards the later saves N+1, N+2 and so on, stopping at the first day
 		// with no status file. For example, loading "3" with days 4 and 5 saved deletes both. day
 		// must parse as an integer.
-		int nDay = Int32.Parse(day) + 1;
-		for (int i = nDay; ; ++i) {
+		for (int i = Int32.Parse(day) + 1; ; ++i) {
 			if (File.Exists(Application.persistentDataPath + "/Saves/" + i + "_status.xml"))
 				DeleteData(i.ToString());
 			else
@@ -127,8 +126,7 @@ public class GameManager : Singleton<GameManager> {
 		// The state is Idle before the fade in starts, so the player can act while the screen
 		// clears.
 		state = State.Idle;
-		IEnumerator fadingCoroutine = BlackOverlay.instance.FadeCoroutine(true, transitionDuration);
-		yield return StartCoroutine (fadingCoroutine);
+		yield return StartCoroutine (BlackOverlay.instance.FadeCoroutine(true, transitionDuration));
 	}
 
 	public void LoadMap(string map, string door) {
@@ -140,8 +138,7 @@ public class GameManager : Singleton<GameManager> {
 
 		string scene = MapManager.instance.GetSceneFromMap(map);
 		doorId = door;
-		IEnumerator fadingCoroutine = BlackOverlay.instance.FadeCoroutine(false, transitionDuration);
-		yield return StartCoroutine (fadingCoroutine);
+		yield return StartCoroutine (BlackOverlay.instance.FadeCoroutine(false, transitionDuration));
 
 		// Reset so the player does not keep walking into the new scene.
 		InputManager.instance.defaultDir = 0;
@@ -161,8 +158,7 @@ public class GameManager : Singleton<GameManager> {
 		state = State.IsInTransition;
 		// Cleared so that a door id from an earlier map load is not used in the new scene.
 		doorId = null;
-		IEnumerator fadingCoroutine = BlackOverlay.instance.FadeCoroutine(false, duration);
-		yield return StartCoroutine (fadingCoroutine);
+		yield return StartCoroutine (BlackOverlay.instance.FadeCoroutine(false, duration));
 
 		InputManager.instance.defaultDir = 0;
 		SceneManager.LoadScene(scene);
