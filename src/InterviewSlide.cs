@@ -57,7 +57,7 @@ public class InterviewSlide : MonoBehaviour {
         float toAlpha = clear ? 0 : 1f;
         float fromAlpha = 1 - toAlpha;
 
-        float alpha = 1 - toAlpha;
+        float alpha = fromAlpha;
         // At 0.25 the Lerp factor reaches 1 after 4 seconds. The loop stops within 0.05 of the
         // target, at about 3.8 seconds, and then snaps to the exact value.
         float speed = 0.25f;
@@ -82,7 +82,7 @@ public class InterviewSlide : MonoBehaviour {
         float toAlpha = clear ? 0 : 1f;
         float fromAlpha = 1 - toAlpha;
 
-        float alpha = 1 - toAlpha;
+        float alpha = fromAlpha;
         float speed = 0.25f;
 
         userText.GetComponent<CanvasRenderer>().SetAlpha(alpha);

@@ -38,7 +38,7 @@ public class SlideShow : MonoBehaviour
         float toAlpha = clear ? 0 : 1f;
         float fromAlpha = 1-toAlpha;
 
-        float alpha = 1 - toAlpha;
+        float alpha = fromAlpha;
         // At speed 2 each fade takes about 0.5 s; it stops within 0.05 of the target, at about
         // 0.475 s, and then snaps.
         float speed = 2f;
