@@ -76,21 +76,21 @@ public class ReceiptScene : MonoBehaviour
         // Reset here so the next day starts with no transport cost carried over.
         Singleton<MapManager>.instance.tranportMoney = 0;
 
-        var obj1 = Instantiate(rowPrefab);
-        obj1.transform.SetParent(listObject.transform);
-        obj1.transform.localScale = Vector3.one;
+        var emptyAfterTransport = Instantiate(rowPrefab);
+        emptyAfterTransport.transform.SetParent(listObject.transform);
+        emptyAfterTransport.transform.localScale = Vector3.one;
 
         // Family costs start on day 22 and scale with current money, with a floor multiplier of 5.
         if (Singleton<StatusManager>.instance.day >= 22)
         {
             // Integer division: money 520 gives (520-20)/50 = 10, so eating 200, language 100,
             // house 200; money 300 gives 5, the floor, so 100, 50, 100.
-            int eat = (Singleton<StatusManager>.instance.money - 20) / 50;
-            if (eat < 5) eat = 5;
+            int multiplier = (Singleton<StatusManager>.instance.money - 20) / 50;
+            if (multiplier < 5) multiplier = 5;
             
-            int lang = eat * 20;
-            int edu = eat * 10;
-            int sav = eat * 20;
+            int eating = multiplier * 20;
+            int edu = multiplier * 10;
+            int sav = multiplier * 20;
 
             var eatObj = Instantiate(rowPrefab);
             eatObj.transform.SetParent(listObject.transform);
@@ -99,14 +99,13 @@ public class ReceiptScene : MonoBehaviour
 
             eatRow.typeText.text = "receipt_type_family".Localized();
             eatRow.contentText.text = "receipt_family_eating".Localized();
-            // The eating row shows lang, not eat; the multiplier itself is never displayed.
-            eatRow.moneyText.text = "-" + lang.ToString();
+            eatRow.moneyText.text = "-" + eating.ToString();
 
             eatRow.contentText.color = Color.yellow;
             eatRow.typeText.color = Color.yellow;
             eatRow.moneyText.color = Color.yellow;
 
-            total -= lang;
+            total -= eating;
 
             var langObj = Instantiate(rowPrefab);
             langObj.transform.SetParent(listObject.transform);
@@ -138,41 +137,41 @@ public class ReceiptScene : MonoBehaviour
 
             // Deducted before moneyLast is read, so the money-left row already reflects the family
             // costs.
-            Singleton<StatusManager>.instance.money -= lang + edu + sav;
+            Singleton<StatusManager>.instance.money -= eating + edu + sav;
 
-            var obj2 = Instantiate(rowPrefab);
-            obj2.transform.SetParent(listObject.transform);
-            obj2.transform.localScale = Vector3.one;
+            var emptyAfterFamily = Instantiate(rowPrefab);
+            emptyAfterFamily.transform.SetParent(listObject.transform);
+            emptyAfterFamily.transform.localScale = Vector3.one;
         }
 
         int moneyLast = Singleton<StatusManager>.instance.money;
 
-        var obj3 = Instantiate(rowPrefab);
-        obj3.transform.SetParent(listObject.transform);
-        obj3.transform.localScale = Vector3.one;
-        var row1 = obj3.GetComponent<ReceiptRow>();
+        var totalObj = Instantiate(rowPrefab);
+        totalObj.transform.SetParent(listObject.transform);
+        totalObj.transform.localScale = Vector3.one;
+        var totalRow = totalObj.GetComponent<ReceiptRow>();
 
-        row1.typeText.text = "receipt_total_income".Localized();
-        row1.moneyText.text = total.ToString();
+        totalRow.typeText.text = "receipt_total_income".Localized();
+        totalRow.moneyText.text = total.ToString();
         if (total < 0)
         {
-            row1.moneyText.color = Color.red;
+            totalRow.moneyText.color = Color.red;
         }
 
-        var obj4 = Instantiate(rowPrefab);
-        obj4.transform.SetParent(listObject.transform);
-        obj4.transform.localScale = Vector3.one;
+        var emptyAfterTotal = Instantiate(rowPrefab);
+        emptyAfterTotal.transform.SetParent(listObject.transform);
+        emptyAfterTotal.transform.localScale = Vector3.one;
 
-        var obj5 = Instantiate(rowPrefab);
-        obj5.transform.SetParent(listObject.transform);
-        obj5.transform.localScale = Vector3.one;
-        var row2 = obj5.GetComponent<ReceiptRow>();
+        var moneyLeftObj = Instantiate(rowPrefab);
+        moneyLeftObj.transform.SetParent(listObject.transform);
+        moneyLeftObj.transform.localScale = Vector3.one;
+        var moneyLeftRow = moneyLeftObj.GetComponent<ReceiptRow>();
 
-        row2.typeText.text = "receipt_money_left".Localized();
-        row2.moneyText.text = moneyLast.ToString();
+        moneyLeftRow.typeText.text = "receipt_money_left".Localized();
+        moneyLeftRow.moneyText.text = moneyLast.ToString();
         if (moneyLast < 0)
         {
-            row2.moneyText.color = Color.red;
+            moneyLeftRow.moneyText.color = Color.red;
         }
 
         dayText.text = "Day " + Singleton<StatusManager>.instance.day.ToString();
