@@ -18,7 +18,7 @@ public class MapManager : Singleton<MapManager> {
 	public int curMap = 1;
 	public Dictionary<MapClass, bool> isFirstVisit = new Dictionary<MapClass, bool>();
 	public int[,] dirMat = new int[15, 4];
-	public int tranportMoney;
+	public int transportMoney;
 
 	const int columns = 5;
 
@@ -119,7 +119,7 @@ public class MapManager : Singleton<MapManager> {
 		xmlDoc.Load(SaveFile(day, "map"));
 		XmlNode body = xmlDoc.SelectSingleNode("Map");
 		curMap = int.Parse(body.Attributes["curMap"].Value);
-		tranportMoney = 0;
+		transportMoney = 0;
 		XmlNodeList visits = body.SelectNodes("CanVisit");
 		for (int i = 0; i < visits.Count && i < canVisit.Length; i++) {
 			canVisit[i] = bool.Parse(visits[i].InnerText);

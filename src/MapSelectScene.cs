@@ -264,7 +264,7 @@ public class MapSelectScene : MonoBehaviour
             // All costs are charged before LoadMap so the next scene sees the updated status.
             Singleton<StatusManager>.instance.time = newTime;
             Singleton<StatusManager>.instance.money -= itemList[curMap].money;
-            Singleton<MapManager>.instance.tranportMoney += itemList[curMap].money;
+            Singleton<MapManager>.instance.transportMoney += itemList[curMap].money;
             Singleton<MapManager>.instance.curMap = curMap;
 
             Singleton<MapManager>.instance.isFirstVisit[mapClass] = false;

@@ -66,15 +66,15 @@ public class ReceiptScene : MonoBehaviour
         transportRow.typeText.text = "receipt_transportation".Localized();
         // Transport is stored as a positive cost and shown negated, so 15 displays as -15 and
         // turns red.
-        transportRow.moneyText.text = (-Singleton<MapManager>.instance.tranportMoney).ToString();
-        if (Singleton<MapManager>.instance.tranportMoney > 0)
+        transportRow.moneyText.text = (-Singleton<MapManager>.instance.transportMoney).ToString();
+        if (Singleton<MapManager>.instance.transportMoney > 0)
         {
             transportRow.moneyText.color = Color.red;
         }
 
-        total -= Singleton<MapManager>.instance.tranportMoney;
+        total -= Singleton<MapManager>.instance.transportMoney;
         // Reset here so the next day starts with no transport cost carried over.
-        Singleton<MapManager>.instance.tranportMoney = 0;
+        Singleton<MapManager>.instance.transportMoney = 0;
 
         var emptyAfterTransport = Instantiate(rowPrefab);
         emptyAfterTransport.transform.SetParent(listObject.transform);

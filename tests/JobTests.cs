@@ -133,7 +133,7 @@ public class JobTests : GameTest
         Assert.Contains("Message: Language lessons for newcomers.", screen);
         Assert.Contains("D-day: D-22: 915 siri short", Do("space"));
         Assert.Equal("classroom", Host.SceneName);
-        Assert.Equal(new[] { 570, 85, 2, 15 }, new[] { Status.time, Status.money, MapManager.instance.curMap, MapManager.instance.tranportMoney });
+        Assert.Equal(new[] { 570, 85, 2, 15 }, new[] { Status.time, Status.money, MapManager.instance.curMap, MapManager.instance.transportMoney });
         NoErrors();
     }
 
@@ -159,7 +159,7 @@ public class JobTests : GameTest
     {
         Boot("--map", "dorm_room", "--door", "bed", "Day=3", "Money=200");
         ReceiptManager.instance.AddReceipt("receipt_type_work", "receipt_factory_wage", 80);
-        MapManager.instance.tranportMoney = 30;
+        MapManager.instance.transportMoney = 30;
         string screen = Do("space", "space", "space");
         Assert.Contains("Receipt row(Clone): Work | Factory wage | 80", screen);
         Assert.Contains("Receipt row(Clone): Transport | -30 (red)", screen);
@@ -249,7 +249,7 @@ public class JobTests : GameTest
         Do("left", "space");
         Assert.Equal("dorm_room", Host.SceneName);
         Assert.Equal(1, Status.day);
-        Assert.Equal(0, MapManager.instance.tranportMoney);
+        Assert.Equal(0, MapManager.instance.transportMoney);
         Assert.Empty(ReceiptManager.instance.typeDic);
         Assert.False(File.Exists(SavePath(2)));
         Do("esc", "down", "down", "space");

@@ -239,7 +239,7 @@ public class RuleTests : GameTest
         Assert.Contains("Place 0: Dorm | 60 min / 0 siri (red)", screen);
         Do("left", "space");
         Assert.Equal("dorm_room", Host.SceneName);
-        Assert.Equal(new[] { 600, 10, 0 }, new[] { Status.time, Status.money, MapManager.instance.tranportMoney });
+        Assert.Equal(new[] { 600, 10, 0 }, new[] { Status.time, Status.money, MapManager.instance.transportMoney });
     }
 
     [Fact]
