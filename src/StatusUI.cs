@@ -140,7 +140,7 @@ public class StatusUI : MonoBehaviour {
 	}
 
 	private void InstantiateDelta(GameObject parent, Color color, int delta) {
-		DeltaTextUI ui = Instantiate(deltaTextPrefab, Vector3.zero, Quaternion.identity, parent.transform) as DeltaTextUI;
+		DeltaTextUI ui = Instantiate(deltaTextPrefab, Vector3.zero, Quaternion.identity, parent.transform);
 		ui.delta = delta;
 		ui.textColor = color;
 	}
