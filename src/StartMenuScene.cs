@@ -198,12 +198,12 @@ public class StartMenuScene : MonoBehaviour
                 StartCoroutine(StartNewGame());
                 break;
             case 2:
-                int save1 = SaveMaxDay();
-                if (save1 == 0) break;
+                int maxDay = SaveMaxDay();
+                if (maxDay == 0) break;
 
                 isInCalendar = true;
                 calendar.gameObject.SetActive(true);
-                calendar.Show(save1);
+                calendar.Show(maxDay);
                 break;
             case 3:
                 isInLang = true;

@@ -21,25 +21,25 @@ public class SubEnding : MonoBehaviour
         Singleton<AudioManager>.instance.PauseBGM();
 
         // Load endingText string, and put to endingTexts
-        int date = Singleton<StatusManager>.instance.day;
+        int day = Singleton<StatusManager>.instance.day;
         // The crime flag is checked before any day threshold, so it wins even on an early day.
         if (Singleton<StatusManager>.instance.statusDic["crimeEnding"].boolValue) // crime
         {
             endingNum = 4;
         }
-        else if (date <= 12) // good
+        else if (day <= 12) // good
         {
             endingNum = 0;
         }
-        else if (date <= 16) // normal
+        else if (day <= 16) // normal
         {
             endingNum = 1;
         }
-        else if (date <= 19) // bad
+        else if (day <= 19) // bad
         {
             endingNum = 2;
         }
-        else if (date <= 22
+        else if (day <= 22
             && Singleton<StatusManager>.instance.statusDic["moneyPassFail"].boolValue) // give money to mom nextday
         {
             endingNum = 3;
