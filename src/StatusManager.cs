@@ -66,7 +66,7 @@ public class StatusManager : Singleton<StatusManager> {
 		day += 1;
 		time = morningTime;
 		statusDic["mosquePrayed"].boolValue = false;
-		if (day == 22) {
+		if (day == PaymentManager.instance.paymentDay) {
 			statusDic["moneyPassFail"].boolValue = money < PaymentManager.instance.paymentMoney;
 		}
 		StatusChanged();
