@@ -4,7 +4,7 @@ using System.Xml;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules, branches and error paths that the jobs rest on.</summary>
+/// <summary>The rules, branches and error paths that play rests on.</summary>
 public class RuleTests : GameTest
 {
     static XmlNode Xml(string xml)

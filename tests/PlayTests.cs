@@ -3,8 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>One test a job of the game, played through the example's scenes and commands.</summary>
-public class JobTests : GameTest
+/// <summary>One test for each thing the player does, played through the example's commands.</summary>
+public class PlayTests : GameTest
 {
     [Fact]
     public void StartMenuDimsSaveRowsWithoutSavesAndQuits()
