@@ -466,7 +466,7 @@ public class DialogueManager : Singleton<DialogueManager> {
 				AudioManager.instance.bgmPlaying = false;
 			}
 			else {
-				GameManager.instance.LoadScene((currentNode as SceneEvent).sceneId, 0.5f);
+				GameManager.instance.LoadScene(sceneId, 0.5f);
 			}
 		}
 		// Show Picture Node
